@@ -26,7 +26,7 @@ public class Host
 	}
 
 	/// <summary>The game's src/ folder (Application.dataPath, as in the editor), found above the working or program folder.</summary>
-	static string SourceFolder()
+	public static string SourceFolder()
 	{
 		foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
 			for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)

@@ -1,0 +1,59 @@
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the host as a fresh program would: the scripts' statics reset, a new data folder, scene 0 open.</summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dir = Path.Combine(Path.GetTempPath(), "cubes-test-" + Guid.NewGuid().ToString("N"));
+	protected Host host;
+
+	protected GameTest()
+	{
+		CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+		Application.platform = RuntimePlatform.LinuxPlayer;
+		Application.dataPath = Host.SourceFolder();
+		Application.persistentDataPath = dir;
+		typeof(app).TypeInitializer.Invoke(null, null);
+		typeof(app.cameraView).TypeInitializer.Invoke(null, null);
+		Restart();
+	}
+
+	protected void Restart() => host = new Host(dir);
+
+	protected string Run(params string[] commands) => string.Concat(commands.Select(host.Execute));
+
+	protected static GameObject Find(string name) => Host.Find(name);
+
+	protected static T[] All<T>() where T : class => Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+
+	protected static string Sprite(string name) => Find(name).GetComponent<UISprite>().spriteName;
+
+	/// <summary>Edit mode, then finger 1 held while finger 0 walks from one screen point to another, laying cubes at its aim.</summary>
+	protected void Lay(float x0, float y0, float x1, float y1, int steps, bool edit = true)
+	{
+		if (edit) Run("click Button_edit", "wait 0.5");
+		Run("touch 1 700 200");
+		for (int i = 0; i <= steps; i++)
+			Run(FormattableString.Invariant($"touch 0 {x0 + (x1 - x0) * i / steps} {y0 + (y1 - y0) * i / steps}"));
+		Run("lift 0", "lift 1", "wait 0.3");
+	}
+
+	protected static Transform[] Chain() => Find("cubes").transform.Cast().ToArray();
+
+	public void Dispose()
+	{
+		host.Quit();
+		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+	}
+}
+
+static class TransformExtensions
+{
+	public static IEnumerable<Transform> Cast(this Transform t)
+	{
+		for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
+	}
+}
