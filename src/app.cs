@@ -186,9 +186,9 @@ public class app {
 
 
 	/// <summary>
-	/// jar:file URL into the Android package's assets folder.
+	/// On Android the jar:file URL into the package's assets folder; elsewhere the file:// URL of the StreamingAssets folder.
 	/// </summary>
-	public static string levelsPath = "jar:file://" + Application.dataPath + "!/assets/";
+	public static string levelsPath = Application.platform == RuntimePlatform.Android ? "jar:file://" + Application.dataPath + "!/assets/" : "file://" + Application.streamingAssetsPath + "/";
 
 
 	public static string dataPath = Application.persistentDataPath+"/data/";
