@@ -1,13 +1,15 @@
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Starts the host as a fresh program would: the scripts' statics reset, a new data folder, scene 0 open.</summary>
+/// <summary>Starts the host as a fresh program would: the scripts' state reset, an empty data folder, scene 0 open.
+/// The data folder is one per test process, since app computes its paths once.</summary>
 public abstract class GameTest : IDisposable
 {
-	protected readonly string dir = Path.Combine(Path.GetTempPath(), "cubes-test-" + Guid.NewGuid().ToString("N"));
+	protected static readonly string dir = Path.Combine(Path.GetTempPath(), "cubes-test-" + Environment.ProcessId);
 	protected Host host;
 
 	protected GameTest()
@@ -16,8 +18,17 @@ public abstract class GameTest : IDisposable
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		Application.dataPath = Host.SourceFolder();
 		Application.persistentDataPath = dir;
-		typeof(app).TypeInitializer.Invoke(null, null);
-		typeof(app.cameraView).TypeInitializer.Invoke(null, null);
+		Time.time = 0;
+		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		PlayerPrefs.DeleteAll();
+		app.mode = 0;
+		app.mode_isRunning = false;
+		app.enableControl = app.enableTouchZoom = app.isSound = true;
+		app.cubeColor = 1;
+		app.cubeDown_LastTime = 0;
+		app.winLevels = app.loadSceneName = app.loadLevelName = "";
+		foreach (var f in typeof(app.cameraView).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+			if (f.Name.StartsWith("t_")) f.SetValue(null, -1f);
 		Restart();
 	}
 
@@ -46,7 +57,7 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		host.Quit();
-		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		Directory.Delete(dir, true);
 	}
 }
 
