@@ -52,6 +52,13 @@ public abstract class GameTest : IDisposable
 		Run("lift 0", "lift 1", "wait 0.3");
 	}
 
+	/// <summary>Puts finger 0 where its aim (the finger plus app.center_offset) falls on a world point.</summary>
+	protected void Aim(Vector3 world)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(world) - (Vector3)app.center_offset;
+		Run(FormattableString.Invariant($"touch 0 {p.x} {p.y}"));
+	}
+
 	protected static Transform[] Chain() => Find("cubes").transform.Cast().ToArray();
 
 	public void Dispose()

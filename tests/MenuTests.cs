@@ -116,7 +116,7 @@ public class MenuTests : GameTest
 		CultureInfo.CurrentUICulture = new CultureInfo("zh-TW");
 		Restart();
 		Assert.Equal("zh", Localization.language);
-		Assert.Equal("You win! Every end cube fell.", new[] { "en" }.Select(l => { Localization.language = l; return Localization.Get("level_win"); }).Single());
+		Assert.Equal("过关！终点方块全部倒下了。", Localization.Get("level_win"));
 	}
 
 	[Fact]
