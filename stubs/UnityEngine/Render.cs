@@ -156,19 +156,26 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		/// <summary>RGB rows from the bottom; blank, as nothing renders into them.</summary>
+		internal readonly byte[] pixels;
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; pixels = new byte[width * height * 3]; }
 	}
 
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		byte[] pixels;
+		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new byte[width * height * 3]; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
-		/// <summary>Reads from RenderTexture.active; with no renderer its pixels are blank, which this texture's already are.</summary>
+		/// <summary>Copies the source rectangle of RenderTexture.active into this texture at (destX, destY).</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			if (RenderTexture.active == null) throw new InvalidOperationException("ReadPixels needs an active RenderTexture");
+			var rt = RenderTexture.active ?? throw new InvalidOperationException("ReadPixels needs an active RenderTexture");
+			int w = Math.Min((int)source.width, Math.Min(rt.width - (int)source.x, width - destX)), h = Math.Min((int)source.height, Math.Min(rt.height - (int)source.y, height - destY));
+			for (int y = 0; y < h; y++)
+				Array.Copy(rt.pixels, (((int)source.y + y) * rt.width + (int)source.x) * 3, pixels, ((destY + y) * width + destX) * 3, w * 3);
 		}
+		/// <summary>Uploads the pixels to the graphics device; there is none, so the pixels stay where EncodeToPNG reads them.</summary>
 		public void Apply() { }
 
 		/// <summary>Sets the size from a PNG's header.</summary>
@@ -176,16 +183,17 @@ namespace UnityEngine
 		{
 			if (data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
 			width = BigEndian(data, 16); height = BigEndian(data, 20);
+			pixels = new byte[width * height * 3];
 			return true;
 		}
 		static int BigEndian(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
 
-		/// <summary>A real PNG of the texture's blank (black) RGB pixels.</summary>
+		/// <summary>A real PNG of the texture's RGB pixels.</summary>
 		public byte[] EncodeToPNG()
 		{
 			var raw = new MemoryStream();
 			using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-				for (int y = 0; y < height; y++) z.Write(new byte[1 + 3 * width]);
+				for (int y = height - 1; y >= 0; y--) { z.WriteByte(0); z.Write(pixels, y * width * 3, width * 3); }
 			var png = new MemoryStream();
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
 			var ihdr = new byte[13];
@@ -242,11 +250,14 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		protected readonly string className;
+		bool disposed;
 		public AndroidJavaObject(string className) { this.className = className; }
 		public T Call<T>(string methodName, params object[] args) =>
-			className == "java.util.Locale" && methodName == "getLanguage" ? (T)(object)CultureInfo.CurrentUICulture.TwoLetterISOLanguageName
+			disposed ? throw new ObjectDisposedException(className)
+			: className == "java.util.Locale" && methodName == "getLanguage" ? (T)(object)CultureInfo.CurrentUICulture.TwoLetterISOLanguageName
 			: throw new NotSupportedException(className + "." + methodName);
-		public void Dispose() { }
+		/// <summary>Releases the Java reference; the object can't be called after.</summary>
+		public void Dispose() => disposed = true;
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
