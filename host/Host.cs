@@ -55,7 +55,8 @@ public class Host
 			switch (a[0])
 			{
 				case "load":
-					if (int.TryParse(a[1], out int index)) Application.LoadLevel(index); else Application.LoadLevel(a[1]);
+					// A scene by index opens at once; by name it goes through the game's own loader, the loading screen first.
+					if (int.TryParse(a[1], out int index)) Application.LoadLevel(index); else app.loadScene(a[1]);
 					Frames(2);
 					return "";
 				case "click": return Click(a[1]);

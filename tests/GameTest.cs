@@ -9,7 +9,7 @@ using Xunit;
 /// The data folder is one per test process, since app computes its paths once.</summary>
 public abstract class GameTest : IDisposable
 {
-	protected static readonly string dir = Path.Combine(Path.GetTempPath(), "cubes-test-" + Environment.ProcessId);
+	protected static readonly string dir = Path.Combine(Path.GetTempPath(), "cubes-test-" + Environment.ProcessId + "-data");
 	protected Host host;
 
 	protected GameTest()

@@ -36,7 +36,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void SoundCapsAtEighteenSources()
 	{
-		Run("load scene_design", "wait 0.1");
+		Run("load 1", "wait 0.1");
 		for (int i = 0; i < 25; i++) script_sound.me.playSoundCubeDown();
 		Assert.Equal(18, All<AudioSource>().Length);
 		Run("wait 0.3");

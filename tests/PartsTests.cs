@@ -59,7 +59,7 @@ public class PartsTests : GameTest
 	[Fact]
 	public void CameraViewEdgesAreCachedForATenthOfASecond()
 	{
-		Run("load scene_design", "wait 0.2");
+		Run("load 1", "wait 0.2");
 		var cam = Camera.main.transform;
 		var at = new Vector3(10, 0, 10);
 		float left = app.cameraView.getLeft(at), right = app.cameraView.getRight(at);
@@ -74,7 +74,7 @@ public class PartsTests : GameTest
 	[Fact]
 	public void CubeDataReadsOldEightWideAndElevenWideRows()
 	{
-		Run("load scene_design", "wait 0.2");
+		Run("load 1", "wait 0.2");
 		var cubes = script_cubes.me;
 		cubes.newDesign();
 		Run("wait 0.1");
