@@ -132,7 +132,6 @@ namespace UnityEngine
 			float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
 			return new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
 		}
-		public override string ToString() => eulerAngles.ToString();
 	}
 
 	public static class Mathf
@@ -168,7 +167,6 @@ namespace UnityEngine
 	{
 		public Vector3 center, extents;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size => extents * 2;
 	}
 
 	public struct Plane

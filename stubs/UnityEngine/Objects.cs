@@ -108,9 +108,7 @@ namespace UnityEngine
 		public int layer;
 		public Transform transform { get; }
 		public override string name { get; set; }
-		public GameObject gameObject => this;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1 }
 
 	public static class LayerMask
 	{
@@ -44,11 +44,10 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public float mass = 1;
-		public bool isKinematic, useGravity = true;
+		public bool isKinematic;
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			if (isKinematic) return;
-			velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1);
+			if (!isKinematic) velocity += (mode == ForceMode.Impulse ? force : force * Time.fixedDeltaTime) / mass;
 		}
 	}
 
@@ -57,8 +56,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
 	}
 
 	public struct ContactPoint { public Vector3 point; }
@@ -75,7 +72,7 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
 		const float Tolerance = 1e-4f, RestProbe = 0.002f, MaxSubstep = 0.01f;
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -161,7 +158,7 @@ namespace UnityEngine
 					resting = others.Any(o => Overlap(col.WorldBox(), o.WorldBox(), Tolerance));
 					t.position += Vector3.up * RestProbe;
 				}
-				if (!resting && rb.useGravity) rb.velocity += gravity * dt;
+				if (!resting) rb.velocity += gravity * dt;
 				else if (resting && rb.velocity.y < 0) rb.velocity.y = 0;
 				Vector3 move = rb.velocity * dt;
 				if (move.magnitude < 1e-7f) continue;

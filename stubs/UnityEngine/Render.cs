@@ -101,7 +101,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material sharedMaterial;
 		bool instanced;
 
@@ -145,7 +144,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextureFormat { ARGB32 = 5, RGB24 = 3 }
+	public enum TextureFormat { RGB24 = 3 }
 
 	public class Texture : Object
 	{
