@@ -103,7 +103,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool active = true, awoken, asset;
+		internal bool active = true, asset;
 		public string tag = "Untagged";
 		public int layer;
 		public Transform transform { get; }
@@ -126,7 +126,7 @@ namespace UnityEngine
 			if (value == active) return;
 			bool was = activeInHierarchy;
 			active = value;
-			if (asset || was == activeInHierarchy) return;
+			if (asset || Engine.loading || was == activeInHierarchy) return;
 			if (value) Engine.Activate(this); else Engine.Deactivate(this);
 		}
 
@@ -135,7 +135,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			var c = AddComponentInternal(type);
-			if (c is MonoBehaviour mb && awoken && activeInHierarchy && !Engine.loading) Engine.Wake(mb);
+			if (c is MonoBehaviour mb && activeInHierarchy && !asset && !Engine.loading) Engine.Wake(mb);
 			return c;
 		}
 		internal Component AddComponentInternal(Type type)
@@ -189,14 +189,14 @@ namespace UnityEngine
 			{
 				if (_enabled == value) return;
 				_enabled = value;
-				if (this is MonoBehaviour mb && gameObject.activeInHierarchy && gameObject.awoken) Engine.Send(mb, value ? "OnEnable" : "OnDisable");
+				if (this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy) Engine.Send(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool started;
+		internal bool awoken, started;
 
 		public static void print(object message) => Debug.Log(message);
 
