@@ -74,8 +74,11 @@ namespace UnityEngine
 		static void CopyFields(Component from, Component to, Dictionary<object, object> map)
 		{
 			for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
+			{
+				if (t == typeof(MonoBehaviour)) continue; // the engine's bookkeeping: a clone wakes and starts anew
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					f.SetValue(to, CloneValue(f.GetValue(from), map));
+			}
 		}
 
 		static object CloneValue(object v, Dictionary<object, object> map)
