@@ -165,7 +165,6 @@ public static class Scenes
 		guiObject.AddComponent<AudioSource>().clip = Clip("background", 60);
 		guiObject.AddComponent<AdMobPlugin>();
 		Action<GameObject> click;
-		GameObject panelWin, panelWinLabel, panelGrid, panelMenu;
 		if (level)
 		{
 			var gui = guiObject.AddComponent<script_level_gui>();
@@ -173,10 +172,10 @@ public static class Scenes
 			gui.saveKey = "";
 			gui.cubes = cubes.gameObject;
 			Panels(ui, click, gui.panelTop = Panel("Panel_top", ui, true), gui.panelEdit = Panel("Panel_edit", ui, true), gui.panelColor = Panel("Panel_color", ui, false), out gui.buttonColor);
-			panelWin = gui.panelWin = Panel("Panel_win", ui, false);
-			panelWinLabel = gui.panelWinLabel = Widget<UILabel>("Label_win", panelWin.transform, 0, 60, 300, 40).gameObject;
-			panelGrid = gui.panelGrid = Panel("Panel_grid", ui, false);
-			panelMenu = gui.panelMenu = Panel("Panel_menu", ui, false);
+			var panelWin = gui.panelWin = Panel("Panel_win", ui, false);
+			gui.panelWinLabel = Widget<UILabel>("Label_win", panelWin.transform, 0, 60, 300, 40).gameObject;
+			var panelGrid = gui.panelGrid = Panel("Panel_grid", ui, false);
+			var panelMenu = gui.panelMenu = Panel("Panel_menu", ui, false);
 			Grid(panelGrid, click, out gui.scrollView, out gui.scrollGrid);
 			gui.prefab_scrollviewitem = Item("levelitem", null);
 			Widget<UITexture>("Texture_checkmark", gui.prefab_scrollviewitem.transform, 40, -40, 30, 30, -1).gameObject.SetActive(false);
@@ -192,10 +191,10 @@ public static class Scenes
 			click = gui.buttons_onclick;
 			gui.cubes = cubes.gameObject;
 			Panels(ui, click, gui.panelTop = Panel("Panel_top", ui, true), gui.panelEdit = Panel("Panel_edit", ui, true), gui.panelColor = Panel("Panel_color", ui, false), out gui.buttonColor);
-			panelWin = gui.panelWin = Panel("Panel_win", ui, false);
+			var panelWin = gui.panelWin = Panel("Panel_win", ui, false);
 			Widget<UILabel>("Label_win", panelWin.transform, 0, 60, 300, 40);
-			panelGrid = gui.panelGrid = Panel("Panel_grid", ui, false);
-			panelMenu = gui.panelMenu = Panel("Panel_menu", ui, false);
+			var panelGrid = gui.panelGrid = Panel("Panel_grid", ui, false);
+			var panelMenu = gui.panelMenu = Panel("Panel_menu", ui, false);
 			Grid(panelGrid, click, out gui.scrollView, out gui.scrollGrid);
 			var item = gui.prefab_scrollviewitem = Item("griditem", Widget<UILabel>("Label", null, 0, -55, 120, 20).transform);
 			Button("Button_deletescene", item.transform, -35, 40, null, 40, 30, -1);
