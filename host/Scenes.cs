@@ -164,11 +164,10 @@ public static class Scenes
 		var guiObject = Obj("gui", null, Vector3.zero);
 		guiObject.AddComponent<AudioSource>().clip = Clip("background", 60);
 		guiObject.AddComponent<AdMobPlugin>();
-		Action<GameObject> click;
 		if (level)
 		{
 			var gui = guiObject.AddComponent<script_level_gui>();
-			click = gui.buttons_onclick;
+			Action<GameObject> click = gui.buttons_onclick;
 			gui.saveKey = "";
 			gui.cubes = cubes.gameObject;
 			Panels(ui, click, gui.panelTop = Panel("Panel_top", ui, true), gui.panelEdit = Panel("Panel_edit", ui, true), gui.panelColor = Panel("Panel_color", ui, false), out gui.buttonColor);
@@ -188,7 +187,7 @@ public static class Scenes
 		else
 		{
 			var gui = guiObject.AddComponent<script_design_gui>();
-			click = gui.buttons_onclick;
+			Action<GameObject> click = gui.buttons_onclick;
 			gui.cubes = cubes.gameObject;
 			Panels(ui, click, gui.panelTop = Panel("Panel_top", ui, true), gui.panelEdit = Panel("Panel_edit", ui, true), gui.panelColor = Panel("Panel_color", ui, false), out gui.buttonColor);
 			var panelWin = gui.panelWin = Panel("Panel_win", ui, false);
