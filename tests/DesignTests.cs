@@ -242,12 +242,6 @@ public class DesignTests : GameTest
 		Assert.NotNull(Find("Panel_edit"));
 	}
 
-	void Tap(GameObject widget)
-	{
-		Vector3 p = Host.ScreenPoint(widget);
-		Run(FormattableString.Invariant($"touch 0 {p.x} {p.y}"), "lift 0", "wait 0.1");
-	}
-
 	[Fact]
 	public void MenuTogglesAsksForAdsAndLeavingSaves()
 	{

@@ -59,6 +59,13 @@ public abstract class GameTest : IDisposable
 		Run(FormattableString.Invariant($"touch 0 {p.x} {p.y}"));
 	}
 
+	/// <summary>A touch pressed and released on a widget's screen point (one of several alike, such as grid items).</summary>
+	protected void Tap(GameObject widget)
+	{
+		Vector3 p = Host.ScreenPoint(widget);
+		Run(FormattableString.Invariant($"touch 0 {p.x} {p.y}"), "lift 0", "wait 0.1");
+	}
+
 	protected static Transform[] Chain() => Find("cubes").transform.Cast().ToArray();
 
 	public void Dispose()

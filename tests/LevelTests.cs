@@ -11,8 +11,8 @@ public class LevelTests : GameTest
 	void Open(string level)
 	{
 		Run("click Button_levels", "wait 0.5");
-		Vector3 p = Host.ScreenPoint(Item(level));
-		Run(FormattableString.Invariant($"touch 0 {p.x} {p.y}"), "lift 0", "wait 0.5");
+		Tap(Item(level));
+		Run("wait 0.4");
 	}
 
 	/// <summary>Lays a chain from level 9's start cube towards its end cube, then runs it.</summary>

@@ -152,17 +152,8 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : class => components.OfType<T>().FirstOrDefault();
 		public T[] GetComponents<T>() where T : class => components.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>() where T : class => GetComponentsInChildren<T>().FirstOrDefault();
-		public T[] GetComponentsInChildren<T>() where T : class
-		{
-			var list = new List<T>();
-			if (activeInHierarchy) Collect(transform, list);
-			return list.ToArray();
-		}
-		static void Collect<T>(Transform t, List<T> list) where T : class
-		{
-			list.AddRange(t.gameObject.components.OfType<T>());
-			foreach (var c in t.children) if (c.gameObject.active) Collect(c, list);
-		}
+		public T[] GetComponentsInChildren<T>() where T : class =>
+			activeInHierarchy ? Engine.Subtree(this, true).SelectMany(g => g.components.OfType<T>()).ToArray() : new T[0];
 	}
 
 	public class Component : Object

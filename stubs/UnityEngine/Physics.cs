@@ -159,7 +159,7 @@ namespace UnityEngine
 					t.position += Vector3.up * RestProbe;
 				}
 				if (!resting) rb.velocity += gravity * dt;
-				else if (resting && rb.velocity.y < 0) rb.velocity.y = 0;
+				else if (rb.velocity.y < 0) rb.velocity.y = 0;
 				Vector3 move = rb.velocity * dt;
 				if (move.magnitude < 1e-7f) continue;
 				if (col == null) { t.position += move; continue; }
