@@ -113,7 +113,7 @@ public class script_cubes : MonoBehaviour
     {
         ray = Camera.main.ScreenPointToRay(position);
         // A touch that misses the ground lays nothing.
-        if (Physics.Raycast(ray, out hit, 1 << LayerMask.NameToLayer(app.layer_ground)))
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer(app.layer_ground)))
         {
             // Blocks sit at a fixed height cubeY, whatever the height of the hit point.
             lookAtPosition.Set(hit.point.x, cubeY, hit.point.z);

@@ -225,7 +225,7 @@ public class script_design_gui : MonoBehaviour
 		if(button.name.Length > 6 && button.name.StartsWith("color_"))
 		{
 			string color = button.name.Substring(6);
-			if(!color.Equals(app.cubeColor))
+			if(!color.Equals(app.cubeColor.ToString()))
 			{
 				buttonColor.transform.GetChild(0).GetComponent<UISprite>().color =  button.transform.GetChild(0).GetComponent<UISprite>().color;
 				app.cubeColor = float.Parse(button.name.Substring(button.name.Length - 1));//最後一個字
@@ -350,6 +350,7 @@ public class script_design_gui : MonoBehaviour
 	void loadScrollView()
 	{
 		// Removed in reverse so indices stay valid while children are destroyed.
+		foreach(UITexture t in scrollGrid.GetComponentsInChildren<UITexture>()) Destroy(t.mainTexture);
 		for(int i=scrollGrid.transform.childCount-1;i>=0;i--) Destroy(scrollGrid.transform.GetChild(i).gameObject);
 		
 		//讀取filelist

@@ -260,7 +260,7 @@ public class script_level_gui : MonoBehaviour
 		if(button.name.Length > 6 && button.name.StartsWith("color_"))
 		{
 			string color = button.name.Substring(6);
-			if(!color.Equals(app.cubeColor))
+			if(!color.Equals(app.cubeColor.ToString()))
 			{
 				buttonColor.transform.GetChild(0).GetComponent<UISprite>().color =  button.transform.GetChild(0).GetComponent<UISprite>().color;
 				app.cubeColor = float.Parse(button.name.Substring(button.name.Length - 1));//最後一個字
@@ -341,6 +341,7 @@ public class script_level_gui : MonoBehaviour
 
 	void loadScrollView()
 	{
+		foreach(UITexture t in scrollGrid.GetComponentsInChildren<UITexture>()) if(!t.name.Equals("Texture_checkmark")) Destroy(t.mainTexture);
 		for(int i=scrollGrid.transform.childCount-1;i>=0;i--) Destroy(scrollGrid.transform.GetChild(i).gameObject);
 		
 		int col = 0,pCol = 0;

@@ -102,6 +102,17 @@ public class DesignTests : GameTest
 	}
 
 	[Fact]
+	public void AimLooksPastCubesToTheGround()
+	{
+		Open();
+		Lay(685, 295, 685, 295, 1);
+		Run("touch 1 700 200");
+		Aim(Start().position + new Vector3(0, 0.1f, 0));
+		Run("lift 0", "lift 1");
+		Assert.Equal(0.11f, Vector3.Distance(Start().position, Assert.Single(Chain()).position), 3);
+	}
+
+	[Fact]
 	public void EachCubeTurnsAtMostThirtyDegreesAndNoneStacks()
 	{
 		Open();
