@@ -349,8 +349,8 @@ public class script_design_gui : MonoBehaviour
 
 	void loadScrollView()
 	{
-		// Removed in reverse so indices stay valid while children are destroyed.
 		foreach(UITexture t in scrollGrid.GetComponentsInChildren<UITexture>()) Destroy(t.mainTexture);
+		// Removed in reverse so indices stay valid while children are destroyed.
 		for(int i=scrollGrid.transform.childCount-1;i>=0;i--) Destroy(scrollGrid.transform.GetChild(i).gameObject);
 		
 		//讀取filelist

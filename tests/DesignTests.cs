@@ -105,6 +105,7 @@ public class DesignTests : GameTest
 	public void AimLooksPastCubesToTheGround()
 	{
 		Open();
+		// The first cube near the edit band's corner, where the ray to its top meets the ground about 0.13 beyond it.
 		Lay(685, 295, 685, 295, 1);
 		Run("touch 1 700 200");
 		Aim(Start().position + new Vector3(0, 0.1f, 0));
