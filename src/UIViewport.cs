@@ -1,10 +1,4 @@
-using System.IO.Compression;
-using System.Runtime.InteropServices;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Xml.Serialization;
-using UnityEngine; 
-using UnityEngine.SocialPlatforms;
-using Social = UnityEngine.Social;
+using UnityEngine;
 /// <summary>
 /// Very simple script that ensures that the specified camera always displays only the specified set of corners.
 /// Example: HUD camera that displays the entire 2D space in pixels.
@@ -26,7 +20,7 @@ public class UIViewport : MonoBehaviour
 	public Transform topLeft;
 	
 	/// <summary>
-	/// Optional bottom-right region to				 be used as camera bounds.
+	/// Optional bottom-right region to be used as camera bounds.
 	/// </summary>
 	public Transform bottomRight;
 	

@@ -1,11 +1,6 @@
-using System.Text;
 using System.IO;
-using System.IO.Compression;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 using UnityEngine; 
-using UnityEngine.SocialPlatforms;
-using Social = UnityEngine.Social;
 
 public class app {
 

@@ -266,9 +266,4 @@ namespace UnityEngine
 			className == "java.util.Locale" && methodName == "getDefault" ? (T)(object)new AndroidJavaObject(className)
 			: throw new NotSupportedException(className + "." + methodName);
 	}
-
-	public class Social { }
 }
-
-// The scripts only name this namespace in a using directive; a namespace needs a type to exist.
-namespace UnityEngine.SocialPlatforms { public interface ISocialPlatform { } }
