@@ -244,8 +244,6 @@ public class app {
 
 		// Flushes to storage at once instead of waiting for application quit.
 		PlayerPrefs.Save ();
-		
-		return ;
 
 		
 	}

@@ -262,7 +262,7 @@ public class script_camera : MonoBehaviour
 							centerP2.y < Camera.main.pixelHeight * 0.2f ||
 							centerP2.y > Camera.main.pixelHeight * 0.8f) {
 					
-							ray = Camera.main.ScreenPointToRay ((Vector3)centerP2);
+							ray = Camera.main.ScreenPointToRay (centerP2);
 							if (Physics.Raycast (ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer(app.layer_ground))) {
 									if (hit.point.x > moveXMin) {
 											if (hit.point.x < moveXMax) {

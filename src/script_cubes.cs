@@ -200,7 +200,7 @@ public class script_cubes : MonoBehaviour
         prefabc.name = app.cube_Name;
         prefabc.parent = cubesStart;
         prefabc.GetComponent<script_prefabcube>().cubeColor = app.cubeColor;
-        prefabc.transform.position = point;
+        prefabc.position = point;
         cubeLast_Lookat = point;
         return prefabc;
     }

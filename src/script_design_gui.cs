@@ -331,7 +331,7 @@ public class script_design_gui : MonoBehaviour
 			File.Delete(app.dataPath + key + ".png");
 			File.Delete(app.dataPath + key + "dat.dat");
 			
-			(source.transform.parent).gameObject.SetActive(false);
+			source.transform.parent.gameObject.SetActive(false);
 		}
 		if(source.name.Equals("Button_loadscene"))
 		{

@@ -398,7 +398,7 @@ public class script_level_gui : MonoBehaviour
 			{
 				if(item.transform.GetChild(j).name.Equals("Texture_checkmark"))
 				{
-					(item.transform.GetChild(j)).gameObject.SetActive(true);
+					item.transform.GetChild(j).gameObject.SetActive(true);
 					break;
 				}
 			}
