@@ -539,9 +539,9 @@ public class script_cubes : MonoBehaviour
         for (int i = 0; i < SPs.Length; i++)
         {
             row++;
-            // Type is told apart by the GameObject name. The name must stay "cube_ground", as set
-            // in loadLevelData.
-            if (SPs[i].name.Equals("cube_ground"))
+            // Type is told apart by the GameObject name. The name must stay app.cube_ground_Name, as
+            // set in loadLevelData.
+            if (SPs[i].name.Equals(app.cube_ground_Name))
             {
                 setData(ref data, row, 0, 2);
             }
@@ -621,13 +621,13 @@ public class script_cubes : MonoBehaviour
                         break;
                     case 2: //cube_ground
                         t = (Transform)Instantiate(prefab_Cube_Ground);
-                        t.name = "cube_ground";
+                        t.name = app.cube_ground_Name;
                         t.parent = cubesLevel;
                         getCubeData(data, dW, row, t);
                         break;
                     case 3: //cube_end
                         t = (Transform)Instantiate(prefab_Cube_End);
-                        t.name = "cube_end";
+                        t.name = app.cubeEnd_Name;
                         t.parent = cubesEnd;
                         getCubeData(data, dW, row, t);
                         break;
