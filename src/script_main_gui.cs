@@ -94,7 +94,7 @@ public class script_main_gui : MonoBehaviour {
 	}
 
 	[ContextMenu("clear all data")]
-	public void clearNewV()
+	public void clearAllData()
 	{
 		PlayerPrefs.DeleteAll();
 		string[] files = Directory.GetFiles(app.dataPath);
