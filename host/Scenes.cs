@@ -128,7 +128,7 @@ public static class Scenes
 		var groundMaterial = new Material("ground");
 
 		// The walkable ground: its top at y 0 in the design scene; in the level scene a floor below the level's pieces.
-		var ground = Box("ground", null, new Vector3(10, level ? -1.5f : -0.5f, 10), new Vector3(level ? 40 : 20, 1, level ? 40 : 20), groundMaterial, GroundLayer);
+		var ground = Box(app.ground_Name, null, new Vector3(10, level ? -1.5f : -0.5f, 10), new Vector3(level ? 40 : 20, 1, level ? 40 : 20), groundMaterial, GroundLayer);
 		ground.AddComponent<script_ground>();
 
 		var ui = UIRoot();
@@ -138,10 +138,10 @@ public static class Scenes
 		cubes.cubesEnd = Obj("cubes_end", null, Vector3.zero).transform;
 		cubes.cubesLevel = Obj("cubes_level", null, Vector3.zero).transform;
 		cubes.ground = Obj("level_ground", null, Vector3.zero).transform;
-		cubes.prefab_Cube = Cube("cube", materials[0], false);
+		cubes.prefab_Cube = Cube(app.cube_Name, materials[0], false);
 		cubes.prefab_Cube_Start = Cube(app.cubeStart_Name, materials[0], false);
 		cubes.prefab_Cube_End = Cube(app.cubeEnd_Name, materials[0], false);
-		cubes.prefab_Cube_Ground = Cube("cube_ground", materials[0], true);
+		cubes.prefab_Cube_Ground = Cube(app.cube_ground_Name, materials[0], true);
 		cubes.prefab_Ground_0 = Piece("ground_0", new Vector3(2, 0.2f, 2), groundMaterial, true);
 		cubes.prefab_Ground_1 = Piece("ground_1", new Vector3(1, 0.2f, 4), groundMaterial, true);
 		cubes.prefab_Ground_2 = Piece("ground_2", new Vector3(4, 0.2f, 1), groundMaterial, true);
